@@ -104,7 +104,7 @@ namespace Obvobex
 			if ( !Directory.Exists ( fullPath ) ) {
 				Directory.CreateDirectory ( fullPath );
 			}
-			folderName = fullPath;
+			folderName = fullPath + System.IO.Path.DirectorySeparatorChar;
 		}
 
 		/// <summary>
