@@ -220,7 +220,6 @@ namespace UnityEngine
             foreach (Type type in components)
             {
                 Component component = (Component)Activator.CreateInstance(type);
-                component.name = name;
                 component.gameObject = this;
                 this.components.Add(component);
             }
