@@ -493,7 +493,7 @@ namespace Obvobex
 							}
 							else
 							{
-								eventList.RemoveAt(i);
+								eventList.RemoveAt(i--);
 								delf = true;
 							}
 						}
@@ -506,7 +506,7 @@ namespace Obvobex
 								eventList[i].Invoke(null);
 							else
 							{
-								eventList.RemoveAt(i);
+								eventList.RemoveAt(i--);
 								delf = true;
 							}
 						}
@@ -552,7 +552,7 @@ namespace Obvobex
 							}
 							else
 							{
-								eventList.RemoveAt(i);
+								eventList.RemoveAt(i--);
 								temptC--;
 								delf = true;
 							}
@@ -570,7 +570,7 @@ namespace Obvobex
 							}
 							else
 							{
-								eventList.RemoveAt(i);
+								eventList.RemoveAt(i--);
 								temptC--;
 								delf = true;
 							}
@@ -641,7 +641,7 @@ namespace Obvobex
 								}
 								else
 								{
-									eventList.RemoveAt(j);
+									eventList.RemoveAt(j--);
 									countList--;
 									delf = true;
 								}
@@ -663,7 +663,7 @@ namespace Obvobex
 								}
 								else
 								{
-									eventList.RemoveAt(j);
+									eventList.RemoveAt(j--);
 									countList--;
 									delf = true;
 								}
@@ -706,7 +706,7 @@ namespace Obvobex
 							else
 							{
 
-								eventList.RemoveAt(i);
+								eventList.RemoveAt(i--);
 								countList--;
 								delf = true;
 							}
@@ -720,7 +720,7 @@ namespace Obvobex
 								eventList[i].Invoke(value);
 							else
 							{
-								eventList.RemoveAt(i);
+								eventList.RemoveAt(i--);
 								countList--;
 								delf = true;
 							}
@@ -759,7 +759,7 @@ namespace Obvobex
 							}
 							else
 							{
-								eventList.RemoveAt(i);
+								eventList.RemoveAt(i--);
 								countList--;
 								delf = true;
 							}
@@ -773,7 +773,7 @@ namespace Obvobex
 								eventList[i].Invoke(value);
 							else
 							{
-								eventList.RemoveAt(i);
+								eventList.RemoveAt(i--);
 								countList--;
 								delf = true;
 							}
@@ -817,7 +817,7 @@ namespace Obvobex
 							else
 							{
 
-								eventList.RemoveAt(i);
+								eventList.RemoveAt(i--);
 								countList--;
 								delf = true;
 							}
@@ -835,7 +835,7 @@ namespace Obvobex
 							}
 							else
 							{
-								eventList.RemoveAt(i);
+								eventList.RemoveAt(i--);
 								countList--;
 								delf = true;
 							}
@@ -881,7 +881,7 @@ namespace Obvobex
 							else
 							{
 
-								eventList.RemoveAt(i);
+								eventList.RemoveAt(i--);
 								countList--;
 								delf = true;
 							}
@@ -898,7 +898,7 @@ namespace Obvobex
 							}
 							else
 							{
-								eventList.RemoveAt(i);
+								eventList.RemoveAt(i--);
 								countList--;
 								delf = true;
 							}
@@ -1013,7 +1013,7 @@ namespace Obvobex
 								else
 								{
 									//对应对象为null时候   删除
-									temptList.RemoveAt(j);
+									temptList.RemoveAt(j--);
 									temptCount--;
 									delf = true;
 								}
@@ -1035,7 +1035,7 @@ namespace Obvobex
 								}
 								else
 								{
-									temptList.RemoveAt(j);
+									temptList.RemoveAt(j--);
 									temptCount--;
 									delf = true;
 								}
@@ -1054,14 +1054,17 @@ namespace Obvobex
 		/// <param name="events">Events.</param>
 		public static void BlockEvents(params string[] events)
 		{
-			int temp = events.Length;
-			for (int i = 0; i < temp; i++)
+			lock (__allEventsDic)
 			{
-				string name = events[i];
-				// A block is stored by name only. It works for names not yet registered, and it
-				// survives UnregisterEvent, until UnBlockEvents removes it.
-				if (!__notAllowedEvents.Contains(name))
-					__notAllowedEvents.Add(name);
+				int temp = events.Length;
+				for (int i = 0; i < temp; i++)
+				{
+					string name = events[i];
+					// A block is stored by name only. It works for names not yet registered, and it
+					// survives UnregisterEvent, until UnBlockEvents removes it.
+					if (!__notAllowedEvents.Contains(name))
+						__notAllowedEvents.Add(name);
+				}
 			}
 		}
 

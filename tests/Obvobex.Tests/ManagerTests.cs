@@ -54,6 +54,7 @@ namespace Obvobex.Tests
         private void Debugged() { Note(null); }
         private void Entered() { Note(null); }
         private void Left() { Note(null); }
+        public void Skipped(object value) { Note(value); }
     }
 
     internal class SubHandler : Handler
@@ -141,6 +142,37 @@ namespace Obvobex.Tests
             Manager.EventMessageExclude("ExcludedMessage", 3, b);
             Manager.EventMessageExcludeCustom("ExcludedCustom", a, 4, "y");
             Assert.Equal(new[] { "b", "a:3", "b:4,y" }, log);
+        }
+
+        [Fact]
+        public void EntryWithNullTargetHidesNoHandler()
+        {
+            Handler a = new Handler("a", log);
+            Manager.RegisterComponent(a, 0, "Skipped");
+            Action[] firings =
+            {
+                () => Manager.Event("Skipped"),
+                () => Manager.EventExclude("Skipped", log),
+                () => Manager.Event("Skipped", typeof(Handler)),
+                () => Manager.EventMessage("Skipped", 1),
+                () => Manager.EventMessage("Skipped", 1, typeof(Handler)),
+                () => Manager.EventMessageCustom("Skipped", 1),
+                () => Manager.EventMessageExclude("Skipped", 1, log),
+                () => Manager.EventMessageExcludeCustom("Skipped", log, 1),
+            };
+            foreach (bool debug in new[] { false, true })
+            {
+                if (debug)
+                    Manager.SetDebugModeOn(null, null);
+                foreach (Action fire in firings)
+                {
+                    Manager.RegisterComponent(null, 1, new DelegateCustom(a.Skipped));
+                    log.Clear();
+                    fire();
+                    Assert.Single(log);
+                }
+            }
+            Manager.SetDebugModeOff();
         }
 
         [Fact]
