@@ -19,6 +19,13 @@ namespace Obvobex.Example
     }
 
     /// <summary>
+    /// The game's own LoaderUnit: the Loader finds it and loads each asset with it.
+    /// </summary>
+    public class AssetLoaderUnit : LoaderUnit
+    {
+    }
+
+    /// <summary>
     /// Plays the host's part: starts the library as a game script would and runs the frames.
     /// </summary>
     public static class Program

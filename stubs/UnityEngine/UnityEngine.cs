@@ -117,15 +117,18 @@ namespace UnityEngine
     public static class Engine
     {
         /// <summary>
-        /// Runs one frame: advances Time.renderedFrameCount and calls Update() on each live MonoBehaviour.
+        /// Runs one frame: advances Time.renderedFrameCount and calls Update() on each live MonoBehaviour,
+        /// the one that its class declares or else the nearest base class.
         /// </summary>
         public static void Step()
         {
             Time.renderedFrameCount++;
             foreach (Object obj in Object.FindObjectsOfType(typeof(MonoBehaviour)))
             {
-                MethodInfo update = obj.GetType().GetMethod("Update",
-                    BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                MethodInfo update = null;
+                for (Type type = obj.GetType(); update == null && type != null; type = type.BaseType)
+                    update = type.GetMethod("Update", BindingFlags.Instance | BindingFlags.Public
+                        | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
                 if (update != null && obj != null)
                     update.Invoke(obj, null);
             }
@@ -159,7 +162,7 @@ namespace UnityEngine
             obj.destroyed = true;
             live.Remove(obj);
             GameObject gameObject = obj as GameObject;
-            if (gameObject != null)
+            if ((object)gameObject != null)
                 foreach (Component component in gameObject.components)
                     Destroy(component);
         }

@@ -6,6 +6,13 @@ using Xunit;
 
 namespace Obvobex.Tests
 {
+    /// <summary>
+    /// The game's own LoaderUnit, which the Loader finds and uses.
+    /// </summary>
+    public class GameLoaderUnit : LoaderUnit
+    {
+    }
+
     public class LoaderTests
     {
         private readonly string root = Directory.CreateTempSubdirectory().FullName;
@@ -28,8 +35,9 @@ namespace Obvobex.Tests
         public void LoadsAssetsFromBundle()
         {
             string bundle = Bundle("trees.bundle");
-            LoadedObject tree = null, waiting = null, again = null, rock = null, missing = null;
+            LoadedObject tree = null, waiting = null, again = null, rock = null, missing = null, wrongType = null;
             Loader.LoadObject<GameObject>(bundle, "Tree", o => tree = o, null, 0);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(GameLoaderUnit)));
             Loader.LoadObject<GameObject>(bundle, "Tree", o => waiting = o, null, 0);
             Assert.Null(tree);
             StepUntil(() => tree != null && waiting != null);
@@ -46,6 +54,9 @@ namespace Obvobex.Tests
             Loader.LoadObject<GameObject>(bundle, "Bush", o => missing = o, null, 0);
             StepUntil(() => missing != null);
             Assert.True(missing.GetAsset() == null);
+            Loader.LoadObject<string>(bundle, "Rock", o => wrongType = o, null, 0);
+            StepUntil(() => wrongType != null);
+            Assert.True(wrongType.GetAsset() == null);
 
             UnityEngine.Object copy = tree.Instantiate();
             UnityEngine.Object kept = tree.Instantiate();

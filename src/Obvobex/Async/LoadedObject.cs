@@ -217,7 +217,10 @@ namespace Obvobex.Async
             done = true;
             foreach (Loader.AsyncLoaderDelegate del in waiter)
             {
-                del(this);
+                if (del != null)
+                {
+                    del(this);
+                }
             }
             waiter.Clear();
         }
@@ -228,7 +231,10 @@ namespace Obvobex.Async
             done = true;
             foreach (Loader.AsyncLoaderDelegate del in waiter)
             {
-                del(this);
+                if (del != null)
+                {
+                    del(this);
+                }
             }
             waiter.Clear();
         }

@@ -14,7 +14,7 @@ namespace Obvobex.Async
         /// <summary>
         /// Tipo da classe LoaderUnit do jogo.
         /// </summary>
-        private static Type loaderUnitType = typeof(LoaderUnit);
+        private static Type loaderUnitType;
 
         private static Dictionary<string, Dictionary<string,LoadedObject>> dictionaryLoaded = 
             new Dictionary<string, Dictionary<string, LoadedObject>>();
@@ -123,7 +123,10 @@ namespace Obvobex.Async
             if (lastLoadedObject != null &&
                 lastLoadedObject.GetAsset() != null)
             {
-                loadCallback(lastLoadedObject);
+                if (loadCallback != null)
+                {
+                    loadCallback(lastLoadedObject);
+                }
                 return;
             }
 

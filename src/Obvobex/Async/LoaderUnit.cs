@@ -84,6 +84,8 @@ namespace Obvobex.Async
                         catch (Exception exception)
                         {
                             Debug.Log(exception);
+                            loadedObject.CompleteLoad();
+                            return true;
                         }
                     }
 
