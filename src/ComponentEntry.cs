@@ -1,13 +1,11 @@
 using System;
 using Obvobex;
 
-internal sealed partial class ComponentEntry : IDisposable
+internal sealed class ComponentEntry : IDisposable
 {
     private readonly BindingKind kind;
 
-    public int Slot;
-
-    public int priority { get { return Slot; } set { Slot = value; } }
+    public int priority;
 
     private readonly ObjectAction objectAction;
 
@@ -17,38 +15,38 @@ internal sealed partial class ComponentEntry : IDisposable
 
     private readonly Delegate genericAction;
 
-    protected bool Disposed;
+    private bool Disposed;
 
     public object target;
 
-    public ComponentEntry(object owner, int slot, string methodName)
+    public ComponentEntry(object owner, int priority, string methodName)
     {
         SetTarget(owner);
-        Slot = slot;
+        this.priority = priority;
         kind = BindingKind.ObjectDelegate;
         objectAction = Delegate.CreateDelegate(typeof(ObjectAction), owner, methodName) as ObjectAction;
     }
 
-    public ComponentEntry(object owner, int slot, string methodName, bool noParameter)
+    public ComponentEntry(object owner, int priority, string methodName, bool noParameter)
     {
         SetTarget(owner);
-        Slot = slot;
+        this.priority = priority;
         nullAction = Delegate.CreateDelegate(typeof(ObvobexDelegateNull), owner, methodName) as ObvobexDelegateNull;
         kind = BindingKind.NullDelegate;
     }
 
-    public ComponentEntry(object owner, int slot, string methodName, DelegateCustom custom)
+    public ComponentEntry(object owner, int priority, string methodName, DelegateCustom custom)
     {
         SetTarget(owner);
-        Slot = slot;
+        this.priority = priority;
         kind = BindingKind.CustomDelegate;
         customAction = custom;
     }
 
-    public ComponentEntry(object owner, int slot, string methodName, Delegate action)
+    public ComponentEntry(object owner, int priority, string methodName, Delegate action)
     {
         SetTarget(owner);
-        Slot = slot;
+        this.priority = priority;
         kind = BindingKind.GenericDelegate;
         genericAction = action;
     }
