@@ -107,13 +107,13 @@ namespace Obvobex
         /// </summary>
         /// <param name="obj">Target object.</param>
         /// <param name="priority">Priority.</param>
-        /// <param name="DynMethod">D fp.</param>
+        /// <param name="userDelegate">Handler delegate.</param>
         private static void __RegisterEvent(object obj, int priority, 
-			DelegateCustom DynMethod)
+			DelegateCustom userDelegate)
 		{
 			// The event name is the delegate's method name. Delegates whose methods share a name
 			// register under the same event, whatever class they belong to.
-			string __nameFp = DynMethod.Method.Name;
+			string __nameFp = userDelegate.Method.Name;
 			// Priorities are stored negated so that an ascending sort puts the largest caller
 			// priority first. For example, priorities 10 and 3 are stored as -10 and -3, the sort
 			// puts -10 first, and the priority 10 handler runs first. In unchecked arithmetic
@@ -131,7 +131,7 @@ namespace Obvobex
 				{
 					// List.Sort is not stable, so handlers with equal priority may change their
 					// relative order each time this list is re-sorted.
-					eventList.Add(new ComponentEntry(obj, priority, __nameFp, DynMethod));
+					eventList.Add(new ComponentEntry(obj, priority, __nameFp, userDelegate));
 					//快速排序，按优先级的升序来排  数值越小则优先级越高
 					eventList.Sort(CompareFp);
 					__allEventsDic[__nameFp] = eventList;
@@ -140,7 +140,7 @@ namespace Obvobex
 			else
 			{
 				eventList = new List<ComponentEntry>();
-				eventList.Add(new ComponentEntry(obj, priority, __nameFp, DynMethod));
+				eventList.Add(new ComponentEntry(obj, priority, __nameFp, userDelegate));
 				__allEventsDic.Add(__nameFp, eventList);
 				// The counter tracks distinct event names. It goes up only when a name gets its
 				// first list and goes down only in UnregisterEvent.
@@ -149,9 +149,9 @@ namespace Obvobex
         }
 
         private static void __RegisterEvent(object obj, int priority,
-            Delegate DynMethod)
+            Delegate userDelegate)
         {
-            string __nameFp = DynMethod.Method.Name;
+            string __nameFp = userDelegate.Method.Name;
             priority = -1 * priority;
             List<ComponentEntry> eventList = null;
             if (__allEventsDic.ContainsKey(__nameFp))
@@ -160,7 +160,7 @@ namespace Obvobex
                 __tempObj = obj;
                 if (eventList.Find(MatchTarget) == null)
                 {
-                    eventList.Add(new ComponentEntry(obj, priority, __nameFp, DynMethod));
+                    eventList.Add(new ComponentEntry(obj, priority, __nameFp, userDelegate));
                     //快速排序，按优先级的升序来排  数值越小则优先级越高
                     eventList.Sort(CompareFp);
                     __allEventsDic[__nameFp] = eventList;
@@ -169,16 +169,16 @@ namespace Obvobex
             else
             {
                 eventList = new List<ComponentEntry>();
-                eventList.Add(new ComponentEntry(obj, priority, __nameFp, DynMethod));
+                eventList.Add(new ComponentEntry(obj, priority, __nameFp, userDelegate));
                 __allEventsDic.Add(__nameFp, eventList);
                 SetAllEventsCount(totalEventsCount + 1);
             }
         }
 
         private static void __RegisterEvent(object obj, int priority, 
-            ObvobexDelegateNull DynMethod)
+            ObvobexDelegateNull userDelegate)
         {
-            string __nameFp = DynMethod.Method.Name;
+            string __nameFp = userDelegate.Method.Name;
             priority = -1 * priority;
             List<ComponentEntry> eventList = null;
             if (__allEventsDic.ContainsKey(__nameFp))
@@ -272,49 +272,49 @@ namespace Obvobex
 						var methods = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
 						if (methods == null)
 						{
-							Debug.Log(Strings.ACC3 + nameFp);
+							Debug.Log(Strings.MethodNotRegistered + nameFp);
 							continue;
 						}
 						else 
 						{
-							var lg = methods.Length;
-							bool flg = false;
-							ParameterInfo fg = null;
-							for (int j = 0; j < lg; j++)
+							var methodCount = methods.Length;
+							bool foundNoParameterOverload = false;
+							ParameterInfo objectParameter = null;
+							for (int j = 0; j < methodCount; j++)
 							{
-								MethodInfo fh = methods[j];
-								if (fh.Name == nameFp)
+								MethodInfo candidate = methods[j];
+								if (candidate.Name == nameFp)
 								{
-									var m = methods[j].GetParameters();
-									var k = methods[j].GetParameters().Length;
+									var parameters = candidate.GetParameters();
+									var parameterCount = parameters.Length;
 									// A zero-parameter overload wins and ends the search.
 									// Otherwise the last overload taking a single object parameter
 									// is kept.
-									if (k == 0)
+									if (parameterCount == 0)
 									{
-										method = methods[j];
-										flg = true;
+										method = candidate;
+										foundNoParameterOverload = true;
 										break;
 									}
-									if (k == 1 && m[0].ParameterType == typeof(object))
+									if (parameterCount == 1 && parameters[0].ParameterType == typeof(object))
 									{
-										method = methods[j];
-										fg = m[0];
+										method = candidate;
+										objectParameter = parameters[0];
 									}
 								}
 							}
 
 							// If neither shape was found, the whole method returns here, so the
 							// names after this one are not registered.
-							if (flg)
+							if (foundNoParameterOverload)
 							{
 								if (!disableWarnings)
-									Debug.Log(Strings.ACC3+ nameFp + Strings.ACC2);
+									Debug.Log(Strings.MethodNotRegistered+ nameFp + Strings.NoParameterOverloadRegistered);
 							}
 							else if (method != null)
 							{
 								if (!disableWarnings)
-									Debug.Log(Strings.ACC3+ nameFp + Strings.Acc1 + fg.Name + Strings.ACC);
+									Debug.Log(Strings.MethodNotRegistered+ nameFp + Strings.ObjectParameterOverload + objectParameter.Name + Strings.OverloadRegistered);
 							}
 							else 
 								return;
@@ -325,7 +325,7 @@ namespace Obvobex
 					// disableWarnings is set.
 					if (method == null)
 					{
-						Debug.Log(Strings.ACC3 + nameFp);
+						Debug.Log(Strings.MethodNotRegistered + nameFp);
 					}
 					else 
 					{
@@ -385,11 +385,11 @@ namespace Obvobex
 						// A component that is not registered for this name ends the whole call, so
 						// the names after it keep their old priority. Names absent from the
 						// dictionary are skipped.
-						ComponentEntry ee = eventList.Find(MatchTarget);
-						if (ee == null)
+						ComponentEntry entry = eventList.Find(MatchTarget);
+						if (entry == null)
 							return;
 						//赋值新优先级
-						ee.priority = -1 * priority;
+						entry.priority = -1 * priority;
 						//重新排序
 						//根据新优先级排序
 						eventList.Sort(CompareFp);
@@ -453,16 +453,16 @@ namespace Obvobex
 		/// <summary>
 		/// The hooks receive the handler's target component, not the method or event name.
 		/// </summary>
-		private static void beforeInvokeHandle(object fp)
+		private static void beforeInvokeHandle(object target)
 		{
 			if (debugBeforeInvoke != null)
-				debugBeforeInvoke(fp);
+				debugBeforeInvoke(target);
 		}
 
-		private static void afterInvokeHandle(object fp)
+		private static void afterInvokeHandle(object target)
 		{
 			if (debugAfterInvoke != null)
-				debugAfterInvoke(fp);
+				debugAfterInvoke(target);
 		}
         /// <summary>
         /// Active Event by its name.
@@ -1003,7 +1003,7 @@ namespace Obvobex
 								if (temptList[j].target != null)
 								{
 									var targetObj = temptList[j].target;
-									if (targetObj.GetType() == temptTyp && targetObj != null)
+									if (targetObj.GetType() == temptTyp)
 									{
 										beforeInvokeHandle(targetObj);
 										temptList[j].Invoke(value);
@@ -1030,7 +1030,7 @@ namespace Obvobex
 								if (temptList[j].target != null)
 								{
 									var targetObj = temptList[j].target;
-									if (targetObj.GetType() == temptTyp && targetObj != null)
+									if (targetObj.GetType() == temptTyp)
 										temptList[j].Invoke(value);
 								}
 								else
@@ -1112,12 +1112,12 @@ namespace Obvobex
 				__allEventsDic.Keys.CopyTo(list, 0);
 				if (debugLog)
 				{
-					Debug.Log (Strings.ACC4);
-					Debug.Log (Strings.ACC5 + count);
+					Debug.Log (Strings.Separator);
+					Debug.Log (Strings.TotalEvents + count);
 					for (int i = 0; i < count; i++)
 						Debug.Log ("[" + i + "]   " +list [i]);
-					Debug.Log (Strings.ACC5 + count);
-					Debug.Log (Strings.ACC4);
+					Debug.Log (Strings.TotalEvents + count);
+					Debug.Log (Strings.Separator);
 				}
 
 				return list;
