@@ -68,10 +68,9 @@ namespace Obvobex.Async
                 return;
             }
 
-            Type loaderUnitType = Loader.loaderUnitType;
             LoaderUnit loaderUnit =
                 new GameObject("LoaderUnit", loaderUnitType)
-                .GetComponent<LoaderUnit>() as LoaderUnit;
+                .GetComponent<LoaderUnit>();
             
             WWW lastWWW = null;
             if (dictionaryWWW.TryGetValue(path, out lastWWW))
@@ -142,10 +141,9 @@ namespace Obvobex.Async
                 return;
             }
 
-            Type loaderUnitType = Loader.loaderUnitType;
             LoaderUnit loaderUnit =
                 new GameObject("LoaderUnit", loaderUnitType)
-                .GetComponent<LoaderUnit>() as LoaderUnit;
+                .GetComponent<LoaderUnit>();
             
             WWW lastWWW;
             if (dictionaryWWW.TryGetValue(path, out lastWWW) ||
@@ -221,9 +219,9 @@ namespace Obvobex.Async
         /// </param>
         public static WWW GetWWW(string path)
         {
-            WWW tWwww;
-            dictionaryWWW.TryGetValue(path, out tWwww);
-            return tWwww;
+            WWW www;
+            dictionaryWWW.TryGetValue(path, out www);
+            return www;
         }
 
         /// <summary>
