@@ -35,10 +35,8 @@ namespace Obvobex
             lastOverCondition = false;
             if (exitGUIMessage != string.Empty)
             {
-                {
-                    if (lastRenderedFrame != Time.renderedFrameCount)
-                        Manager.Event(exitGUIMessage);
-                }
+                if (lastRenderedFrame != Time.renderedFrameCount)
+                    Manager.Event(exitGUIMessage);
             }
 
             return false;
@@ -71,8 +69,7 @@ namespace Obvobex
                 listOfUIDs.Add(uid);
                 return uid;
             }
-            uid = GetUIDforWindow();
-            return uid;
+            return GetUIDforWindow();
         }
     }
 }
